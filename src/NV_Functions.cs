@@ -1,0 +1,284 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using QC.QMSLPhone;
+using QC.QTMDotNetKernelInterface;
+
+namespace ServiceProgramming
+{
+    /// <summary>
+    /// Kernel test class to access nv items. 
+    /// </summary>
+    [QTMTestClass]
+    internal class NV_Functions
+    {
+        private readonly Phone phoneConnect; //phone object from infrastructure
+        private Utilities util;
+
+        private int nvID;
+        private string nvInputValue;
+        private string nvType;
+        private string nvOutputValue;
+        private int nvNumBytes;
+        private bool nvEfsSync;
+        private int efsSyncTimeout;
+
+        #region Object's Properties
+
+        [QTMParameter(ParameterIOType.In, TestList = "NV_WriteItem, NV_ReadItem", Description = "ID of NV item", DefaultValue = "", NumberOfElements = 1)]
+        public int NV_ID
+        {
+            get { return nvID; }
+            set { nvID = value; }
+        }
+
+        [QTMParameter(ParameterIOType.In, TestList = "NV_WriteItem", Description = "NV Value to Write in Hex", DefaultValue = "", NumberOfElements = 1)]
+        public string NV_InputValue
+        {
+            get { return nvInputValue; }
+            set { nvInputValue = value; }
+        }
+
+        [QTMParameter(IOType = ParameterIOType.In, TestList = "NV_WriteItem, NV_ReadItem", DisplayHint = DisplayHints.DropDownList,
+            Description = "NV Item Type ", Constraints = "Hex;Char;")]
+        public string NV_Type
+        {
+            get { return nvType; }
+            set { nvType = value; }
+        }
+
+        [QTMParameter(ParameterIOType.Out, TestList = "NV_ReadItem",
+                Description = "NV Value Read in Hex", DefaultValue = "", NumberOfElements = 1)]
+        public string NV_OutputValue
+        {
+            get { return nvOutputValue; }
+            set { nvOutputValue = value; }
+        }
+
+        [QTMParameter(ParameterIOType.In, TestList = "NV_ReadItem", Description = "Number of NV bytes to read",
+                DefaultValue = "", NumberOfElements = 1)]
+        public int NV_NumBytes
+        {
+            get { return nvNumBytes; }
+            set { nvNumBytes = value; }
+        }
+
+        [QTMParameter(ParameterIOType.In, TestList = "NV_WriteItem", Description = "Perform EFS Sync after write?", DefaultValue = "False", NumberOfElements = 1)]
+        public bool EFS_Sync
+        {
+            get { return nvEfsSync; }
+            set { nvEfsSync = value; }
+        }
+
+        [QTMParameter(ParameterIOType.In, TestList = "NV_WriteItem, NV_EFSSync", Description = "EFS Sync Timeout", DefaultValue = "10", NumberOfElements = 1)]
+        public int EFS_SyncTimeout
+        {
+            get { return efsSyncTimeout; }
+            set { efsSyncTimeout = value; }
+        }
+        #endregion
+
+        public NV_Functions()
+        {
+            this.phoneConnect = PhoneWrapper.phone;
+            this.util = new Utilities();
+        }
+
+        #region Phone in Boot mode
+        /// <summary>
+        /// Inputs: NV_ID, NV_InputValue, NV_Type
+        /// Writes a value to a specified NV Item.
+        /// Optionally performs an EFS Sync after writing the value.
+        /// </summary>
+        public bool NV_WriteItem()
+        {
+            // Defaults to true and changes only when an exception is caught, so a write that
+            // completes without throwing always reports success.
+            bool nvWriteResult = true;
+            // Sized to the input's character count, so in hex mode the array is about twice the
+            // byte count of the value and the unused tail stays zero and is written too.
+            byte[] output = new byte[NV_InputValue.Length];
+            byte[] conversion = new byte[NV_InputValue.Length];
+
+            // Test NV Write Functionality
+            if (!phoneConnect.IsPhoneConnected())
+            {
+                DebugMessage.Write("Error", "Phone not connected", TraceLevel.Verbose);
+                return false;
+            }
+
+            try
+            {
+                // Only the exact string "Char" selects character mode; any other type, including
+                // null, is handled as hex.
+                if (nvType == "Char")
+                {
+                    char[] arrTemp = nvInputValue.ToCharArray();
+
+                    for (int j = 0; j < arrTemp.Length; j++)
+                    {
+                            // Each character becomes one byte, so characters above 255 throw here
+                            // and the write reports failure.
+                            output[j] = Convert.ToByte(arrTemp[j]);
+                    }
+                }
+                else
+                {
+                    // Everything up to and including the first 'x' is dropped, so "0x1A2B" becomes
+                    // "1A2B"; a lowercase x anywhere else in the value also cuts the prefix.
+                    bool checkX = NV_InputValue.Contains("x");
+
+                    if (checkX)
+                    {
+                        int position = NV_InputValue.IndexOf('x');
+                        // Changes the public property, so the caller sees the value without its
+                        // prefix after the call.
+                        NV_InputValue = NV_InputValue.Substring(position + 1);
+                    }
+                    conversion = util.ConvertStringToByteArray(nvInputValue, nvInputValue.Length);
+
+                    if (conversion.Length > 1)
+                    {
+                        int j = 0;
+
+                        // Takes digits in pairs with the second digit of each pair as the high
+                        // nibble; with an odd digit count the last digit is never used.
+                        for (int i = 0; i < (conversion.Length - 1); i += 2)
+                        {
+
+                            // Example: conversion {1,2} gives 0x21, so the nibble order depends on
+                            // what ConvertStringToByteArray returns.
+                            output[j] = (byte)((conversion[i + 1] << 4));
+                            output[j] += conversion[i];
+                            j = j + 1;
+                        }
+                    }
+                    else
+                    {
+                        // A single-digit value is written as that one converted element in place
+                        // of the padded buffer, so the written length is 1.
+                        output = conversion;
+                    }
+                }
+                // The length is cast to short, so buffers longer than 32767 bytes would wrap.
+                phoneConnect.NVWrite((nv_items_enum_type)nvID, output, (short)output.Length);
+
+                if (EFS_Sync)
+                {
+                    phoneConnect.EFS_SyncWithWait(efsSyncTimeout);
+                }
+            }
+            catch (Exception e)
+            {
+                DebugMessage.Write("Error", "Exception Writing NV_ID " + NV_ID.ToString(), TraceLevel.Verbose);
+                nvWriteResult = false;
+            }
+
+            return nvWriteResult;
+        }
+
+        /// <summary>
+        /// Inputs: NV_ID, NV_Type
+        /// Outputs: NV_OutputValue
+        /// Reads a specified NV Item and returns its value.
+        /// </summary>
+        public bool NV_ReadItem()
+        {
+            bool nvReadResult = true;
+            // Every read asks for a fixed 128 bytes, whatever NV_NumBytes says.
+            byte[] outputval = new byte[128];
+
+            // Test NV Read Functionality
+            if (!phoneConnect.IsPhoneConnected())
+            {
+                DebugMessage.Write("Error", "Phone not connected", TraceLevel.Verbose);
+                return false;
+            }
+
+            try
+            {
+                phoneConnect.NVRead((nv_items_enum_type)NV_ID, outputval, 128);
+
+                NV_OutputValue = "";
+                
+                if (nvType == "Char")
+                {
+                    for (int count = 0; count <= (outputval.Length - 1); count++)
+                    {
+                        // In Char mode all 128 bytes are turned into characters, and only leading
+                        // and trailing NULs are trimmed afterwards.
+                        NV_OutputValue += Convert.ToString(Convert.ToChar(outputval[count]));
+                    }
+                    NV_OutputValue = NV_OutputValue.Trim(new char[] { '\0' });
+
+                }
+                else
+                {
+                    string o = "";
+                    byte[] outp = new byte[128];
+
+                    // Copies the first nvNumBytes bytes in reverse order into outp, so the hex
+                    // string shows the last byte read first, e.g. {0x34,0x12} gives "0x1234".
+                    // Values above 128 throw and report failure.
+                    for (int i = nvNumBytes - 1, j = 0; i >= 0; i--, j++)
+                    {
+                        outp[j] = outputval[i];
+                    }
+                    util.ConvertByteArrayToHexString(outp, nvNumBytes, out o);
+                    NV_OutputValue = "0x";
+                    NV_OutputValue += o;
+                }
+
+                // In hex mode the output always starts with "0x", so this branch only logs for an
+                // all-NUL Char read, and the result still stays true.
+                if(string.IsNullOrEmpty(NV_OutputValue))
+                {
+                    DebugMessage.Write("Error", "Error Reading NV_ID " + NV_ID.ToString(), TraceLevel.Verbose);
+                }
+                else
+                {
+                    nvReadResult = true;
+                }
+
+            }
+            catch (Exception e)
+            {
+                DebugMessage.Write("Error", "Exception Reading NV_ID " + NV_ID.ToString(), TraceLevel.Verbose);
+                nvReadResult = false;
+            }
+
+            return nvReadResult;
+        }
+
+        /// <summary>
+        /// Optional parameters: EFS_SyncTimeout
+        /// Performs EFS Sync
+        /// </summary>
+        public bool NV_EFSSync()
+        {
+            bool efsSyncResult = true;
+
+            if (!phoneConnect.IsPhoneConnected())
+            {
+                DebugMessage.Write("Error", "Phone not connected", TraceLevel.Verbose);
+                return false;
+            }
+
+            try
+            {
+                // EFS_SyncTimeout is passed through unchanged; its default comes only from the
+                // parameter attribute.
+                phoneConnect.EFS_SyncWithWait(efsSyncTimeout);
+            }
+            catch (Exception e)
+            {
+                DebugMessage.Write("Error", "Exception perfroming EFS Sync ", TraceLevel.Verbose);
+                efsSyncResult = false;
+            }
+
+            return efsSyncResult;
+
+        }
+        #endregion
+    }
+}
