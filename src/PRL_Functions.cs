@@ -81,9 +81,9 @@ namespace ServiceProgramming
 
             try
             {
-                // The folder and file name are joined with a backslash, so a folder path that
-                // already ends in one gives a doubled separator.
-                PRL_fileNameTransfer = PRLPathFileName + "\\" + FileName;
+                // The folder and file name are joined with the directory separator, so a folder
+                // path that already ends in one gives a doubled separator.
+                PRL_fileNameTransfer = PRLPathFileName + Path.DirectorySeparatorChar + FileName;
 
                 // A missing file fails here without opening anything, so the finally block has no
                 // reader to close.
@@ -157,7 +157,7 @@ namespace ServiceProgramming
                 // through the ErrorMsg property.
                 string errMsg = "";
 
-                filepath = PRLPathFileName + "\\" + FileName;
+                filepath = PRLPathFileName + Path.DirectorySeparatorChar + FileName;
                 // The whole path is upper-cased before the extension check, so ".prl" is found in
                 // any letter case; the case of the path passed to the phone changes too.
                 filepath = filepath.ToUpper();
@@ -218,7 +218,7 @@ namespace ServiceProgramming
                 string errMsg ="";
                 string filepath;
 
-                filepath = PRLPathFileName + "\\" + FileName;
+                filepath = PRLPathFileName + Path.DirectorySeparatorChar + FileName;
                 filepath = filepath.ToUpper();
                 // Unlike the backup, a restore never adds the extension and refuses names without
                 // ".PRL".

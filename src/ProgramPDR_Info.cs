@@ -1003,7 +1003,7 @@ namespace ServiceProgramming
 
                 naiInfo.length = NAI_LENGTH;
                 naiInfo.nai_domain_prefix = NAI_DOMAIN_PREFIX_IN;
-                naiInfo.nai_tethered_domain = nai_tethered_domain_prefix_in;
+                naiInfo.nai_tethered_domain_prefix = NAI_TETHERED_DOMAIN_PREFIX_IN;
                 naiInfo.nai_domain = NAI_DOMAIN_IN;
                 naiInfo.nai_tethered_domain = NAI_TETHERED_DOMAIN_IN;
 

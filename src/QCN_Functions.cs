@@ -375,9 +375,9 @@ namespace ServiceProgramming
                 // again below if the device fails to write the file.
                 FileName_Out = outputFilename;
 
-                // The path is joined by hand with a backslash, so QCNPathFileName should not end
-                // with one.
-                outputFilename = QCNPathFileName + @"\" + outputFilename;
+                // The path is joined by hand with the directory separator, so QCNPathFileName
+                // should not end with one.
+                outputFilename = QCNPathFileName + Path.DirectorySeparatorChar + outputFilename;
 
                 success = phoneConnect.CreateQCNFile(outputFilename, Spc, out errorMessage);
                 // The device's message is copied out whether or not the call succeeded.
@@ -527,7 +527,7 @@ namespace ServiceProgramming
 
                 // The directory and name are joined before the extension check, so a ".qcn" in the
                 // directory name alone would stop the extension from being appended.
-                waferOutputFilename = QCNPathFileName + @"\" + FileName;
+                waferOutputFilename = QCNPathFileName + Path.DirectorySeparatorChar + FileName;
                 waferOutputFilename = waferOutputFilename.ToUpper();
                 if (!waferOutputFilename.Contains(".QCN"))
                 {
@@ -591,7 +591,7 @@ namespace ServiceProgramming
                 FileName = FileName + ".qcn";
             }
 
-            fullName = QCNPathFileName + @"\" + FileName;
+            fullName = QCNPathFileName + Path.DirectorySeparatorChar + FileName;
 
             
             try
