@@ -622,10 +622,9 @@ namespace QC.QMSLPhone
                 errorMessage = "No NAI profile at index " + index;
                 return;
             }
-            string unused;
-            ReadNAIEnable(index, spc, out info.enabled, out unused);
+            Load("enabled_" + index, out info.enabled);
             int active;
-            ReadActiveNAIProfile(spc, out active, out unused);
+            Load("active", out active);
             info.active = active == index;
         }
 
