@@ -3,6 +3,7 @@ using QC.QTMDotNetKernelInterface;
 using QC.QMSLPhone;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 
 namespace ServiceProgramming
 {
@@ -574,13 +575,12 @@ namespace ServiceProgramming
             startInfo.CreateNoWindow = true;
 
             string outputString = "";
-            // ReadToEnd blocks until the tool closes its output, so the timeout passed to
-            // WaitForExit only applies after the output stream has ended; a tool that hangs with
-            // stdout open is never timed out here.
+            // The output is read while WaitForExit runs, so a tool that hangs with its output open
+            // still times out.
             using (Process process = Process.Start(startInfo))
             {
                 StreamReader standardOutput = process.StandardOutput;
-                outputString = standardOutput.ReadToEnd();
+                Task<string> outputRead = standardOutput.ReadToEndAsync();
                 //wait for program exit
                 process.WaitForExit(timeoutMilliSecForEveryCommand);
                 // The timeout exceptions are not caught inside this method, so they reach
@@ -598,6 +598,7 @@ namespace ServiceProgramming
                         throw new Exception("Timedout, and not responding; therefore, Kill the process");
                     }
                 }
+                outputString = outputRead.Result;
                 string input = "Interface ID    : {";
                 bool found = false;
                 try
@@ -650,7 +651,7 @@ namespace ServiceProgramming
             using (Process process = Process.Start(startInfo))
             {
                 StreamReader standardOutput = process.StandardOutput;
-                outputString = standardOutput.ReadToEnd();
+                Task<string> outputRead = standardOutput.ReadToEndAsync();
                 //wait for program exit
                 process.WaitForExit(timeoutMilliSecForEveryCommand);
                 if (process.HasExited == false)
@@ -666,6 +667,7 @@ namespace ServiceProgramming
                         throw new Exception("Timedout, and not responding; therefore, Kill the process");
                     }
                 }
+                outputString = outputRead.Result;
                 // The output must start with this exact text, including the leading CRLF; a match
                 // anywhere else in the output counts as failure. PDCConsoleExecute is looser and
                 // accepts the text anywhere.
@@ -702,7 +704,7 @@ namespace ServiceProgramming
             using (Process process = Process.Start(startInfo))
             {
                 StreamReader standardOutput = process.StandardOutput;
-                outputString = standardOutput.ReadToEnd();
+                Task<string> outputRead = standardOutput.ReadToEndAsync();
                 //wait for program exit
                 process.WaitForExit(timeoutMilliSecForEveryCommand);
                 if (process.HasExited == false)
@@ -718,6 +720,7 @@ namespace ServiceProgramming
                         throw new Exception("Timedout, and not responding; therefore, Kill the process");
                     }
                 }
+                outputString = outputRead.Result;
                 bool found = false;
                 string indexForDescription = "Config Index    : ";
                 string descriptionSoFar= "Description     : ";
@@ -741,11 +744,8 @@ namespace ServiceProgramming
                             if (tempString.StartsWith(descriptionSoFar))
                             {
                                 descriptionAtThisIndex = tempString.Substring(descriptionSoFar.Length);
-                                // The match is exact and case-sensitive, while
-                                // DownloadMBNConfiguration's existence check uses a substring
-                                // search. A description that only appears as part of another one
-                                // counts as existing there but is not found here, so the step
-                                // fails.
+                                // The match is exact and case-sensitive, like
+                                // DownloadMBNConfiguration's existence check.
                                 if (descriptionAtThisIndex.Equals(description))
                                 {
                                     // Every matching description overwrites index, so with
@@ -793,7 +793,7 @@ namespace ServiceProgramming
             using (Process process = Process.Start(startInfo))
             {
                 StreamReader standardOutput = process.StandardOutput;
-                outputString = standardOutput.ReadToEnd();
+                Task<string> outputRead = standardOutput.ReadToEndAsync();
                 //wait for program exit
                 process.WaitForExit(timeoutMilliSecForEveryCommand);
                 if (process.HasExited == false)
@@ -809,6 +809,7 @@ namespace ServiceProgramming
                         throw new Exception("Timedout, and not responding; therefore, Kill the process");
                     }
                 }
+                outputString = outputRead.Result;
                 // IndexOf is culture-sensitive and case-sensitive. An empty response is found at
                 // position 0, so any output passes.
                 if (outputString.IndexOf(response) != -1)
@@ -861,10 +862,10 @@ namespace ServiceProgramming
                 bool needDownLoad = false;
                 string targetCommand = "";
                 targetCommand = string.Format("-i {0} -l",interfaceId);
-                // The check lists configs with "-l" and looks for the description text anywhere in
-                // the listing, so a partial match skips the load. A failed listing also reads as
-                // "absent" and triggers a load.
-                if (PDCConsoleExecute(targetCommand, description, 5000) == false)
+                // The check lists configs with "-l" and looks for the whole description line, so a
+                // description that is only part of another one still loads. A failed listing also
+                // reads as "absent" and triggers a load.
+                if (PDCConsoleExecute(targetCommand, "Description     : " + description + "\r\n", 5000) == false)
                 {
                     DebugMessage.Write("Debug", string.Format("Description {0} doesn't exist, Load it now...", description));
                     needDownLoad = true;

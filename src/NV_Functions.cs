@@ -95,8 +95,7 @@ namespace ServiceProgramming
             // Defaults to true and changes only when an exception is caught, so a write that
             // completes without throwing always reports success.
             bool nvWriteResult = true;
-            // Sized to the input's character count, so in hex mode the array is about twice the
-            // byte count of the value and the unused tail stays zero and is written too.
+            // Sized to the input's character count; hex mode sizes it again to the value's bytes.
             byte[] output = new byte[NV_InputValue.Length];
             byte[] conversion = new byte[NV_InputValue.Length];
 
@@ -135,14 +134,16 @@ namespace ServiceProgramming
                         // prefix after the call.
                         NV_InputValue = NV_InputValue.Substring(position + 1);
                     }
-                    conversion = util.ConvertStringToByteArray(nvInputValue, nvInputValue.Length);
+                    // An odd digit count gets one more, zero, digit so that every digit is used.
+                    conversion = util.ConvertStringToByteArray(nvInputValue, nvInputValue.Length + nvInputValue.Length % 2);
 
                     if (conversion.Length > 1)
                     {
                         int j = 0;
+                        output = new byte[conversion.Length / 2];
 
                         // Takes digits in pairs with the second digit of each pair as the high
-                        // nibble; with an odd digit count the last digit is never used.
+                        // nibble.
                         for (int i = 0; i < (conversion.Length - 1); i += 2)
                         {
 
@@ -155,8 +156,7 @@ namespace ServiceProgramming
                     }
                     else
                     {
-                        // A single-digit value is written as that one converted element in place
-                        // of the padded buffer, so the written length is 1.
+                        // An empty value is written as the empty conversion.
                         output = conversion;
                     }
                 }
@@ -229,11 +229,12 @@ namespace ServiceProgramming
                     NV_OutputValue += o;
                 }
 
-                // In hex mode the output always starts with "0x", so this branch only logs for an
-                // all-NUL Char read, and the result still stays true.
+                // In hex mode the output always starts with "0x", so this branch only fails an
+                // all-NUL Char read.
                 if(string.IsNullOrEmpty(NV_OutputValue))
                 {
                     DebugMessage.Write("Error", "Error Reading NV_ID " + NV_ID.ToString(), TraceLevel.Verbose);
+                    nvReadResult = false;
                 }
                 else
                 {

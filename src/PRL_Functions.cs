@@ -161,9 +161,9 @@ namespace ServiceProgramming
                 // The whole path is upper-cased before the extension check, so ".prl" is found in
                 // any letter case; the case of the path passed to the phone changes too.
                 filepath = filepath.ToUpper();
-                // This checks for ".PRL" anywhere in the path, not only at the end, so a folder
-                // named "x.prl" skips adding the extension.
-                if( !filepath.Contains(".PRL"))
+                // Only a path that ends in ".PRL" keeps its name as given, so a folder named
+                // "x.prl" still gets the extension added to the file.
+                if( !filepath.EndsWith(".PRL"))
                 {
                     filepath += ".prl";
                 }

@@ -179,9 +179,14 @@ namespace ServiceProgramming
                 //fill up the structure with AKey info
                 outInfo.akeyHex = AKeyIn;
                 outInfo.akeyChecksum = CheckSum;
-                // Throws if the key is not valid hex or does not fit in 64 bits; that exception is
-                // not caught here.
-                outInfo.akeyDecimal = UInt64.Parse(outInfo.akeyHex, System.Globalization.NumberStyles.HexNumber).ToString(); //Convert to decimal
+                // A key that is not valid hex or does not fit in 64 bits fails the test.
+                UInt64 akeyValue;
+                if (!UInt64.TryParse(outInfo.akeyHex, System.Globalization.NumberStyles.HexNumber, null, out akeyValue))
+                {
+                    DebugMessage.Write("Error", "AKey must be a hex number that fits in 64 bits.", TraceLevel.Error);
+                    return false;
+                }
+                outInfo.akeyDecimal = akeyValue.ToString(); //Convert to decimal
 
                 EAKEY = outInfo.akeyDecimal;
             }

@@ -659,7 +659,7 @@ namespace ServiceProgramming
             catch (Exception)
             {
                 DebugMessage.Write("Error", "Exception Reading NAI Profile Enable", TraceLevel.Error);
-                NAIProfileEnabled_IN = false;
+                NAIProfileEnabled = false;
                 return false;
             }
 
@@ -900,7 +900,7 @@ namespace ServiceProgramming
                     // name, false flags, -9999 length and null strings.
                     NAI_NAME = "";
                     NAIActive = false;
-                    NAIProfileEnabled_IN = false;
+                    NAIProfileEnabled = false;
 
                     NAI_LENGTH = -9999;
 
@@ -927,7 +927,7 @@ namespace ServiceProgramming
 
                 NAI_NAME = "";
                 NAIActive = false;
-                NAIProfileEnabled_IN = false;
+                NAIProfileEnabled = false;
 
                 NAI_LENGTH = -9999;
 

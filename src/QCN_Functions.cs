@@ -273,7 +273,7 @@ namespace ServiceProgramming
         /// Error Message
         /// </summary>
         [QTMParameter(IOType = ParameterIOType.OUTPUT,
-                        TestList = "QCNCreateFile,QCNLoadFile,GetQCNNvItemCount, FilteredQCNCreateFile",
+                        TestList = "QCNCreateFile,QCNRestoreFile,GetQCNNvItemCount, FilteredQCNCreateFile",
                         UnitOfMeasure = "")]
         public string ErrorMsg
         {
@@ -350,11 +350,9 @@ namespace ServiceProgramming
 
                     if (AddTimestamp)
                     {
-                        // The parts are joined with no separators or zero padding, so a time of
-                        // 3/5 at 14:07 gives "_35202X147". Different times can therefore give the
-                        // same name, and only minute resolution is kept, so two backups made in
-                        // the same minute overwrite each other.
-                        string timestamp = "_" + System.DateTime.Now.Month + System.DateTime.Now.Day + System.DateTime.Now.Year + System.DateTime.Now.Hour + System.DateTime.Now.Minute;
+                        // Each part is zero-padded and the seconds are kept, so a time of 3/5/2026
+                        // at 14:07:09 gives "_03052026140709".
+                        string timestamp = "_" + System.DateTime.Now.ToString("MMddyyyyHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 
                         outputFilename = SerialNumber + timestamp;
                     }
@@ -427,9 +425,9 @@ namespace ServiceProgramming
             // Verify fullQCNFilePath
             try
             {
-                // This first check uses the path exactly as given. A path without an extension
-                // returns here, before the ".qcn" fallback below can apply.
-                if (!System.IO.File.Exists(fullQcnFilePath))
+                // This first check takes the path as given or with the ".qcn" that the fallback
+                // below adds.
+                if (!System.IO.File.Exists(fullQcnFilePath) && !System.IO.File.Exists(fullQcnFilePath + ".qcn"))
                 {
                     DebugMessage.Write("Error", "QCN File" + fullQcnFilePath + " does not exist", TraceLevel.Error);
                     return false;
@@ -455,7 +453,7 @@ namespace ServiceProgramming
                 // accepted. The path passed to the device is then the upper-cased one, which works
                 // on Windows because its file names ignore case.
                 waferOutputFilename = waferOutputFilename.ToUpper();
-                if (!waferOutputFilename.Contains(".QCN"))
+                if (!waferOutputFilename.EndsWith(".QCN"))
                 {
                     waferOutputFilename = waferOutputFilename + ".qcn";
                 }          
@@ -525,11 +523,11 @@ namespace ServiceProgramming
                 string waferOutputFilename = "";
                 string errMsg = "";
 
-                // The directory and name are joined before the extension check, so a ".qcn" in the
-                // directory name alone would stop the extension from being appended.
+                // The directory and name are joined before the extension check, which looks only
+                // at the end of the path.
                 waferOutputFilename = QCNPathFileName + Path.DirectorySeparatorChar + FileName;
                 waferOutputFilename = waferOutputFilename.ToUpper();
-                if (!waferOutputFilename.Contains(".QCN"))
+                if (!waferOutputFilename.EndsWith(".QCN"))
                 {
                     waferOutputFilename = waferOutputFilename + ".qcn";
                 }
@@ -583,15 +581,15 @@ namespace ServiceProgramming
                 return false;
             }
 
-            // This check is case-sensitive and, unlike the other steps, does not upper-case the
-            // name first. A name ending ".QCN" would get ".qcn" appended. The FileName property is
-            // changed permanently.
-            if (!FileName.Contains(".qcn"))
+            // Like the other steps, the extension check ignores case; the FileName property keeps
+            // its value.
+            string qcnFileName = FileName;
+            if (!qcnFileName.ToUpper().Contains(".QCN"))
             {
-                FileName = FileName + ".qcn";
+                qcnFileName = qcnFileName + ".qcn";
             }
 
-            fullName = QCNPathFileName + Path.DirectorySeparatorChar + FileName;
+            fullName = QCNPathFileName + Path.DirectorySeparatorChar + qcnFileName;
 
             
             try

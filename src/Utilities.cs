@@ -12,7 +12,8 @@ namespace ServiceProgramming
     {
         /// <summary>
         /// Returns length hex digit values, least significant first: element 0 is the value of
-        /// the last digit. Throws on a character that is not a hex digit.
+        /// the last digit, and elements past the text are zero. Throws on a character that is not
+        /// a hex digit.
         /// </summary>
         public byte[] ConvertStringToByteArray(string text, int length)
         {

@@ -100,7 +100,7 @@ namespace ServiceProgramming.Tests
 
             Assert.True(byDefault.QCNCreateFile());
             Assert.True(bySerial.QCNCreateFile());
-            Assert.StartsWith("N00000000_" + now.Month + now.Day + now.Year, byDefault.FileName_Out);
+            Assert.StartsWith("N00000000_" + now.ToString("MMddyyyy"), byDefault.FileName_Out);
             Assert.True(File.Exists("QCN/" + byDefault.FileName_Out));
             Assert.Equal("SN42.qcn", bySerial.FileName_Out);
         }

@@ -74,8 +74,10 @@ namespace ServiceProgramming.Tests
         public void NVItemWrittenInHexReadsBack()
         {
             WriteItem(4, "0x1234");
+            WriteItem(6, "0x123");
 
             Assert.Equal("0x1234", ReadItem(4, 2));
+            Assert.Equal("0x0123", ReadItem(6, 2));
         }
 
         [Fact]

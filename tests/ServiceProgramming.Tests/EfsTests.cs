@@ -96,11 +96,13 @@ namespace ServiceProgramming.Tests
         [Fact]
         public void DownloadMBNConfigurationLoadsOnceAndFailsForAnUnknownDescription()
         {
+            File.WriteAllText("a.mbn", "Carrier AB\n");
+            Assert.True(Download("Carrier AB"));
             File.WriteAllText("a.mbn", "Carrier A\nconfiguration\n");
 
             Assert.True(Download("Carrier A"));
             Assert.True(Download("Carrier A"));
-            Assert.Equal(new[] { "Carrier A" }, File.ReadAllLines(Path.Combine(PhoneFolder, "pdc", "configs")));
+            Assert.Equal(new[] { "Carrier AB", "Carrier A" }, File.ReadAllLines(Path.Combine(PhoneFolder, "pdc", "configs")));
             Assert.False(Download("Carrier B"));
         }
     }
