@@ -599,21 +599,22 @@ namespace ServiceProgramming
                     }
                 }
                 outputString = outputRead.Result;
-                string input = "Interface ID    : {";
+                string interfaceIdPrefix = "Interface ID    : {";
                 bool found = false;
                 try
                 {
                     if (outputString != "")
                     {
-                        string[] tempStringArray = outputString.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-                        foreach (string tempString in tempStringArray)
+                        string[] lines = outputString.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                        foreach (string line in lines)
                         {
-                            if (tempString.StartsWith(input))
+                            if (line.StartsWith(interfaceIdPrefix))
                             {
-                                // Substring starts at input.Length - 1, so the opening brace is
-                                // kept in the id. For example, "Interface ID    : {ABC}" yields
-                                // "{ABC}". If several lines match, the last one wins.
-                                interfaceId = tempString.Substring(input.Length - 1);
+                                // Substring starts at interfaceIdPrefix.Length - 1, so the
+                                // opening brace is kept in the id. For example,
+                                // "Interface ID    : {ABC}" yields "{ABC}". If several lines
+                                // match, the last one wins.
+                                interfaceId = line.Substring(interfaceIdPrefix.Length - 1);
                                 found = true;
                             }
                         }
@@ -722,28 +723,28 @@ namespace ServiceProgramming
                 }
                 outputString = outputRead.Result;
                 bool found = false;
-                string indexForDescription = "Config Index    : ";
-                string descriptionSoFar= "Description     : ";
+                string indexPrefix = "Config Index    : ";
+                string descriptionPrefix= "Description     : ";
                 string indexSoFar = "";
                 string descriptionAtThisIndex = "";
                 try
                 {
                     if (outputString != "")
                     {
-                        string[] tempStringArray = outputString.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-                        foreach (string tempString in tempStringArray)
+                        string[] lines = outputString.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                        foreach (string line in lines)
                         {
                             // The tool prints the index line before the description line for each
                             // config, so indexSoFar holds the index of the block being read when a
                             // description matches. If these two checks are swapped, or the output
                             // order changes, the wrong index is returned.
-                            if (tempString.StartsWith(indexForDescription))
+                            if (line.StartsWith(indexPrefix))
                             {
-                                indexSoFar = tempString.Substring(indexForDescription.Length);
+                                indexSoFar = line.Substring(indexPrefix.Length);
                             }
-                            if (tempString.StartsWith(descriptionSoFar))
+                            if (line.StartsWith(descriptionPrefix))
                             {
-                                descriptionAtThisIndex = tempString.Substring(descriptionSoFar.Length);
+                                descriptionAtThisIndex = line.Substring(descriptionPrefix.Length);
                                 // The match is exact and case-sensitive, like
                                 // DownloadMBNConfiguration's existence check.
                                 if (descriptionAtThisIndex.Equals(description))
@@ -909,20 +910,20 @@ namespace ServiceProgramming
 
                 DebugMessage.Write("Debug", "\r\n----------- Set subscription for activation -----------------\r\n");
                 // set subscriptions for activation
-                bool[] boolsub0Sub1Sub2 = new bool[3];
-                boolsub0Sub1Sub2[0] = activeSub0 == SelectOption.Yes;
-                boolsub0Sub1Sub2[1] = activeSub1 == SelectOption.Yes;
-                boolsub0Sub1Sub2[2] = activeSub2 == SelectOption.Yes;
+                bool[] activeSubscriptions = new bool[3];
+                activeSubscriptions[0] = activeSub0 == SelectOption.Yes;
+                activeSubscriptions[1] = activeSub1 == SelectOption.Yes;
+                activeSubscriptions[2] = activeSub2 == SelectOption.Yes;
 
-                int cnt;
-                // Loop position cnt is passed as the subscription number, so array slot 0 maps to
+                int subscription;
+                // The loop position is passed as the subscription number, so array slot 0 maps to
                 // subscription 0, and so on. Subscriptions marked No are left untouched, not
                 // deactivated.
-                for (cnt = 0; cnt < 3; cnt++)
+                for (subscription = 0; subscription < 3; subscription++)
                 {
-                    if (boolsub0Sub1Sub2[cnt])
+                    if (activeSubscriptions[subscription])
                     {
-                        targetCommand = string.Format("-i {0} -s {1} {2}", interfaceId, cfgIndex, cnt);
+                        targetCommand = string.Format("-i {0} -s {1} {2}", interfaceId, cfgIndex, subscription);
                         if (PDCConsoleExecute(targetCommand, "active for configuration", 5000) == false)
                         {
                             DebugMessage.Write("Error", "Set subscription failed", TraceLevel.Error);

@@ -60,7 +60,7 @@ namespace ServiceProgramming
         /// <summary>
         /// The text typed.
         /// </summary>
-        public string sXMEIX
+        public string sEnteredValue
         {
             get { return input.Text; }
         }

@@ -112,13 +112,13 @@ namespace ServiceProgramming
                 // null, is handled as hex.
                 if (nvType == "Char")
                 {
-                    char[] arrTemp = nvInputValue.ToCharArray();
+                    char[] inputChars = nvInputValue.ToCharArray();
 
-                    for (int j = 0; j < arrTemp.Length; j++)
+                    for (int j = 0; j < inputChars.Length; j++)
                     {
                             // Each character becomes one byte, so characters above 255 throw here
                             // and the write reports failure.
-                            output[j] = Convert.ToByte(arrTemp[j]);
+                            output[j] = Convert.ToByte(inputChars[j]);
                     }
                 }
                 else
@@ -214,19 +214,19 @@ namespace ServiceProgramming
                 }
                 else
                 {
-                    string o = "";
-                    byte[] outp = new byte[128];
+                    string hexString = "";
+                    byte[] reversedBytes = new byte[128];
 
-                    // Copies the first nvNumBytes bytes in reverse order into outp, so the hex
-                    // string shows the last byte read first, e.g. {0x34,0x12} gives "0x1234".
+                    // Copies the first nvNumBytes bytes in reverse order into reversedBytes, so the
+                    // hex string shows the last byte read first, e.g. {0x34,0x12} gives "0x1234".
                     // Values above 128 throw and report failure.
                     for (int i = nvNumBytes - 1, j = 0; i >= 0; i--, j++)
                     {
-                        outp[j] = outputval[i];
+                        reversedBytes[j] = outputval[i];
                     }
-                    util.ConvertByteArrayToHexString(outp, nvNumBytes, out o);
+                    util.ConvertByteArrayToHexString(reversedBytes, nvNumBytes, out hexString);
                     NV_OutputValue = "0x";
-                    NV_OutputValue += o;
+                    NV_OutputValue += hexString;
                 }
 
                 // In hex mode the output always starts with "0x", so this branch only fails an

@@ -17,7 +17,7 @@ namespace ServiceProgramming
 
         private string fileName;
         private string prlPathFileName;
-        private string Spc;
+        private string spc;
         private int prlNamIndex;
         private string errMsg;
         private int prlVersion;
@@ -41,8 +41,8 @@ namespace ServiceProgramming
         [QTMParameter(ParameterIOType.In, TestList = "PRLUploadFile,PRLDownloadFile", Description = "SPC programmed in Device", DefaultValue = "000000", NumberOfElements = 1)]
         public string SPC 
         {
-            get { return this.Spc; }
-            set { this.Spc = value; }
+            get { return this.spc; }
+            set { this.spc = value; }
         }
 
         [QTMParameter(ParameterIOType.In, TestList = "PRLUploadFile,PRLDownloadFile", Description = "Index of PRL NAM to work with", DefaultValue = "0", NumberOfElements = 1)]
@@ -76,20 +76,20 @@ namespace ServiceProgramming
 
         public bool ReadPRLVersion()
         {
-            string PRL_fileNameTransfer;
+            string prlFileName;
             BinaryReader objBinaryReaderPRL = null;
 
             try
             {
                 // The folder and file name are joined with the directory separator, so a folder
                 // path that already ends in one gives a doubled separator.
-                PRL_fileNameTransfer = PRLPathFileName + Path.DirectorySeparatorChar + FileName;
+                prlFileName = PRLPathFileName + Path.DirectorySeparatorChar + FileName;
 
                 // A missing file fails here without opening anything, so the finally block has no
                 // reader to close.
-                if (File.Exists(PRL_fileNameTransfer))
+                if (File.Exists(prlFileName))
                 {
-                    objBinaryReaderPRL = new BinaryReader(File.Open(PRL_fileNameTransfer, FileMode.Open));
+                    objBinaryReaderPRL = new BinaryReader(File.Open(prlFileName, FileMode.Open));
                     StringBuilder sb = new StringBuilder();
                     int i;
 

@@ -148,7 +148,7 @@ namespace ServiceProgramming
 
                     if (result == DialogResult.OK)
                     {
-                        AKeyIn = enterAkey.sXMEIX;
+                        AKeyIn = enterAkey.sEnteredValue;
                     }
                     else
                     {

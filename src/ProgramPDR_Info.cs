@@ -422,16 +422,16 @@ namespace ServiceProgramming
                 {
                     string numberDecimal = "";
                     int pseudoESNLength = 0;
-                    long temp = 0;
-                    long temp1 = 0;
-                    long temp2 = 0;
-                    ProgramPseudoESN escString = new ProgramPseudoESN();
+                    long placeValue = 0;
+                    long digitValue = 0;
+                    long pseudoESNValue = 0;
+                    ProgramPseudoESN pseudoESN = new ProgramPseudoESN();
                     // Reads the pseudo ESN from the phone before its digits are used below. If the
                     // read fails, PseudoESN may be empty or null; the exception that follows is
                     // caught below.
-                    escString.ReadPseudoESN();
+                    pseudoESN.ReadPseudoESN();
 
-                    pseudoESNLength = escString.PseudoESN.Length;
+                    pseudoESNLength = pseudoESN.PseudoESN.Length;
 
                     int[] numberArray = new int[pseudoESNLength];
 
@@ -439,7 +439,7 @@ namespace ServiceProgramming
                     {
                         // Each character is parsed as a single hex digit, so any non-hex character
                         // throws and the write fails.
-                        numberArray[index] = int.Parse(escString.PseudoESN[index].ToString(), System.Globalization.NumberStyles.HexNumber);
+                        numberArray[index] = int.Parse(pseudoESN.PseudoESN[index].ToString(), System.Globalization.NumberStyles.HexNumber);
                     }
 
                     // Converts the hex string to decimal by walking from the last digit and
@@ -448,12 +448,12 @@ namespace ServiceProgramming
                     // eight hex digits fit well within that range.
                     for (int index = pseudoESNLength - 1, i = 0; index >= 0; index--, i++)
                     {
-                        temp = Convert.ToInt64(Math.Pow(16, i));
-                        temp1 = Convert.ToInt64(numberArray[index]) * temp;
-                        temp2 += temp1;
+                        placeValue = Convert.ToInt64(Math.Pow(16, i));
+                        digitValue = Convert.ToInt64(numberArray[index]) * placeValue;
+                        pseudoESNValue += digitValue;
                     }
 
-                    numberDecimal = temp2.ToString();
+                    numberDecimal = pseudoESNValue.ToString();
                     PseudoESNDecimal = numberDecimal;
 
                     DirectoryNum = "000000";
@@ -581,10 +581,10 @@ namespace ServiceProgramming
                 // property is changed by the run.
                 if (IMSI.Length < 15)
                 {
-                    string temp = "";
+                    string zeros = "";
                     for (int i = 0; i < 15 - IMSI.Length; ++i)
-                        temp += "0";
-                    IMSI = temp + IMSI;
+                        zeros += "0";
+                    IMSI = zeros + IMSI;
                 }
 
                 byte[] msidInput = new byte[IMSI.Length];
@@ -798,15 +798,15 @@ namespace ServiceProgramming
                 return false;
             }
 
-            string naiHpswrdOut;
-            string naiApswrdOut;
+            string naiHaPasswordOut;
+            string naiAaaPasswordOut;
 
             try
             {
                 string Errmsg = "";
 
                 // Both shared secrets for the index are read in one call.
-                phoneConnect.ReadNAIPassword(NAI_Index, UnLockSPC, out naiHpswrdOut, out naiApswrdOut, out Errmsg);
+                phoneConnect.ReadNAIPassword(NAI_Index, UnLockSPC, out naiHaPasswordOut, out naiAaaPasswordOut, out Errmsg);
 
                 ErrorMsg = Errmsg;
 
@@ -830,8 +830,8 @@ namespace ServiceProgramming
 
             // Assigned only after both failure paths have returned, so these values always come
             // from a read that succeeded.
-            NAI_AAA_Password = naiApswrdOut;            
-            NAI_HA_Password = naiHpswrdOut;
+            NAI_AAA_Password = naiAaaPasswordOut;            
+            NAI_HA_Password = naiHaPasswordOut;
            
            return true;
         }

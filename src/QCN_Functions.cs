@@ -144,7 +144,7 @@ namespace ServiceProgramming
             }
         }
 
-        string Spc;
+        string spc;
         /// <summary>
         /// SPC programmed in device.
         /// </summary>
@@ -157,11 +157,11 @@ namespace ServiceProgramming
         {
             get
             {
-                return Spc;
+                return spc;
             }
             set
             {
-                Spc = value;
+                spc = value;
             }
         }
 
@@ -377,7 +377,7 @@ namespace ServiceProgramming
                 // should not end with one.
                 outputFilename = QCNPathFileName + Path.DirectorySeparatorChar + outputFilename;
 
-                success = phoneConnect.CreateQCNFile(outputFilename, Spc, out errorMessage);
+                success = phoneConnect.CreateQCNFile(outputFilename, spc, out errorMessage);
                 // The device's message is copied out whether or not the call succeeded.
                 ErrorMsg = errorMessage;
 
@@ -445,28 +445,28 @@ namespace ServiceProgramming
             try
             {
                 // Check if filename includes .qcn
-                string waferOutputFilename = "";
+                string qcnFilePath = "";
                 string errMsg = "";
 
-                waferOutputFilename = fullQcnFilePath;
+                qcnFilePath = fullQcnFilePath;
                 // Upper-casing happens before the extension check so that any casing of ".QCN" is
                 // accepted. The path passed to the device is then the upper-cased one, which works
                 // on Windows because its file names ignore case.
-                waferOutputFilename = waferOutputFilename.ToUpper();
-                if (!waferOutputFilename.EndsWith(".QCN"))
+                qcnFilePath = qcnFilePath.ToUpper();
+                if (!qcnFilePath.EndsWith(".QCN"))
                 {
-                    waferOutputFilename = waferOutputFilename + ".qcn";
+                    qcnFilePath = qcnFilePath + ".qcn";
                 }          
                 
-                if (!System.IO.File.Exists(waferOutputFilename))
+                if (!System.IO.File.Exists(qcnFilePath))
                 {
-                    DebugMessage.Write("Error", "QCN File" + waferOutputFilename + " does not exist", TraceLevel.Error);
+                    DebugMessage.Write("Error", "QCN File" + qcnFilePath + " does not exist", TraceLevel.Error);
                     return false;
                 }
 
                 // The SPC and SkipReset used here are the parameters of this method, which hide
                 // the properties of the same name.
-                success = phoneConnect.RestoreQCNFile(waferOutputFilename, SPC, SkipReset, out errMsg);
+                success = phoneConnect.RestoreQCNFile(qcnFilePath, SPC, SkipReset, out errMsg);
                 ErrorMsg = errMsg;
 
                 if (!success)
@@ -520,26 +520,26 @@ namespace ServiceProgramming
             try
             {
                 // Check if filename includes .qcn
-                string waferOutputFilename = "";
+                string qcnFilePath = "";
                 string errMsg = "";
 
                 // The directory and name are joined before the extension check, which looks only
                 // at the end of the path.
-                waferOutputFilename = QCNPathFileName + Path.DirectorySeparatorChar + FileName;
-                waferOutputFilename = waferOutputFilename.ToUpper();
-                if (!waferOutputFilename.EndsWith(".QCN"))
+                qcnFilePath = QCNPathFileName + Path.DirectorySeparatorChar + FileName;
+                qcnFilePath = qcnFilePath.ToUpper();
+                if (!qcnFilePath.EndsWith(".QCN"))
                 {
-                    waferOutputFilename = waferOutputFilename + ".qcn";
+                    qcnFilePath = qcnFilePath + ".qcn";
                 }
 
                 
-                if (!System.IO.File.Exists(waferOutputFilename))
+                if (!System.IO.File.Exists(qcnFilePath))
                 {
-                    DebugMessage.Write("Error", "QCN File" + waferOutputFilename + " does not exist", TraceLevel.Error);
+                    DebugMessage.Write("Error", "QCN File" + qcnFilePath + " does not exist", TraceLevel.Error);
                     return false;
                 }
 
-                success = phoneConnect.RestoreQCNFile(waferOutputFilename, SPC, SkipReset, out errMsg);
+                success = phoneConnect.RestoreQCNFile(qcnFilePath, SPC, SkipReset, out errMsg);
                 ErrorMsg = errMsg;
 
                 if (!success)
