@@ -302,8 +302,6 @@ namespace ServiceProgramming
         /// <returns>True if read is successful</returns> 
         public bool EFSReadFile()
         {
-            bool result = true;
-
             //check if phone is connected before trying to query it
             if (phoneConnect.IsPhoneConnected() == false)
             {
@@ -341,7 +339,7 @@ namespace ServiceProgramming
             // Sets checksum string to FileCheckSum for accessor
             FileCheckSum = sCheckSum;
 
-            return result;
+            return true;
         }  // end EFSReadFile                       
 
         /// <summary>
@@ -425,8 +423,6 @@ namespace ServiceProgramming
         /// <returns>True if write is successful</returns> 
         public bool EFS_Get_NvItem()
         {
-            bool result = true;
-
             //check if phone is connected before trying to query it
             if (phoneConnect.IsPhoneConnected() == false)
             {
@@ -460,7 +456,7 @@ namespace ServiceProgramming
             // Sets checksum string to FileCheckSum for accessor
             FileCheckSum = sCheckSum;
 
-            return result;
+            return true;
         } // end EFS_Get_NvItem 
 
         /// <summary>

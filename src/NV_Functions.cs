@@ -97,7 +97,7 @@ namespace ServiceProgramming
             bool nvWriteResult = true;
             // Sized to the input's character count; hex mode sizes it again to the value's bytes.
             byte[] output = new byte[NV_InputValue.Length];
-            byte[] conversion = new byte[NV_InputValue.Length];
+            byte[] conversion;
 
             // Test NV Write Functionality
             if (!phoneConnect.IsPhoneConnected())
@@ -125,9 +125,7 @@ namespace ServiceProgramming
                 {
                     // Everything up to and including the first 'x' is dropped, so "0x1A2B" becomes
                     // "1A2B"; a lowercase x anywhere else in the value also cuts the prefix.
-                    bool checkX = NV_InputValue.Contains("x");
-
-                    if (checkX)
+                    if (NV_InputValue.Contains("x"))
                     {
                         int position = NV_InputValue.IndexOf('x');
                         // Changes the public property, so the caller sees the value without its
@@ -207,7 +205,7 @@ namespace ServiceProgramming
                     {
                         // In Char mode all 128 bytes are turned into characters, and only leading
                         // and trailing NULs are trimmed afterwards.
-                        NV_OutputValue += Convert.ToString(Convert.ToChar(outputval[count]));
+                        NV_OutputValue += Convert.ToChar(outputval[count]);
                     }
                     NV_OutputValue = NV_OutputValue.Trim(new char[] { '\0' });
 

@@ -406,7 +406,6 @@ namespace ServiceProgramming
         public bool WriteMDN()
         {
             string errMsg = "";
-            bool callPassedStatus = true;
 
             if (!phoneConnect.IsPhoneConnected())
             {
@@ -449,7 +448,7 @@ namespace ServiceProgramming
                     for (int index = pseudoESNLength - 1, i = 0; index >= 0; index--, i++)
                     {
                         placeValue = Convert.ToInt64(Math.Pow(16, i));
-                        digitValue = Convert.ToInt64(numberArray[index]) * placeValue;
+                        digitValue = numberArray[index] * placeValue;
                         pseudoESNValue += digitValue;
                     }
 
@@ -492,7 +491,7 @@ namespace ServiceProgramming
                 PseudoESNDecimal = "";
                 return false;
             }
-            return callPassedStatus;
+            return true;
         }
 
         /// <summary>
@@ -557,7 +556,6 @@ namespace ServiceProgramming
         /// </summary>
         public bool WriteIMSI()
         {
-            bool callPassedStatus = true;
             string outErrMsg;
             string outMcc, outElevenTwelve, outMin1, outMin2, outAccol;
 
@@ -587,10 +585,7 @@ namespace ServiceProgramming
                     IMSI = zeros + IMSI;
                 }
 
-                byte[] msidInput = new byte[IMSI.Length];
-                // This call replaces the array created on the line above; that array's size plays
-                // no part.
-                msidInput = util.ConvertStringToByteArray(IMSI, IMSI.Length);
+                byte[] msidInput = util.ConvertStringToByteArray(IMSI, IMSI.Length);
 
                 // The phone echoes back the split IMSI parts after the write, so the outputs show
                 // what the phone holds rather than the input text.
@@ -624,7 +619,7 @@ namespace ServiceProgramming
                 return false;
             }
 
-            return callPassedStatus;
+            return true;
         }
        
         /// <summary>
@@ -981,7 +976,6 @@ namespace ServiceProgramming
         public bool WriteNAI()
         {
             string errMsg;
-            bool callPassedStatus = true;
 
             if (!phoneConnect.IsPhoneConnected())
             {
@@ -1041,7 +1035,7 @@ namespace ServiceProgramming
                 return false;
             }
 
-            return callPassedStatus;
+            return true;
         }
     }
 }

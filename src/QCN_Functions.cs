@@ -317,7 +317,7 @@ namespace ServiceProgramming
                 // CreateDirectory returns without error when the directory already exists, so
                 // repeated runs into the same folder are fine. A failure here is only logged, and
                 // the create step below then reports the problem.
-                DirectoryInfo dInfo = System.IO.Directory.CreateDirectory(QCNPathFileName);
+                System.IO.Directory.CreateDirectory(QCNPathFileName);
 
             }
             catch (Exception e)
