@@ -915,7 +915,7 @@ namespace ServiceProgramming
                 // The loop position is passed as the subscription number, so array slot 0 maps to
                 // subscription 0, and so on. Subscriptions marked No are left untouched, not
                 // deactivated.
-                for (subscription = 0; subscription < 3; subscription++)
+                for (subscription = 0; subscription < activeSubscriptions.Length; subscription++)
                 {
                     if (activeSubscriptions[subscription])
                     {

@@ -213,7 +213,7 @@ namespace ServiceProgramming
                 else
                 {
                     string hexString = "";
-                    byte[] reversedBytes = new byte[128];
+                    byte[] reversedBytes = new byte[outputval.Length];
 
                     // Copies the first nvNumBytes bytes in reverse order into reversedBytes, so the
                     // hex string shows the last byte read first, e.g. {0x34,0x12} gives "0x1234".
