@@ -70,8 +70,8 @@ namespace ServiceProgramming
         /// fails.
         /// </summary>
         [QTMParameter(IOType = ParameterIOType.Output, NumberOfElements = 1, Description = "PsuedoESN in Decimal", TestList = "WriteMDN", DefaultValue = "0")]
-        public string PseudoESNDecimal { get { return dpESN; } set { dpESN = value; } }
-        private string dpESN;
+        public string PseudoESNDecimal { get { return pseudoESNDecimal; } set { pseudoESNDecimal = value; } }
+        private string pseudoESNDecimal;
 
         //NAI Active Profile write
         [QTMParameter(ParameterIOType.Input, TestList = "WriteNAIActiveProfile", NumberOfElements = 1, Description = "NAI Profile to set as active", DefaultValue="0")]
@@ -634,14 +634,14 @@ namespace ServiceProgramming
                 return false;
             }
 
-            bool passStatus;
+            bool profileEnabled;
 
             try
             {
                 string Errmsg = "";
 
                 //Read profile enable for the selected index
-                phoneConnect.ReadNAIEnable(NAI_Index, UnLockSPC, out passStatus, out Errmsg);
+                phoneConnect.ReadNAIEnable(NAI_Index, UnLockSPC, out profileEnabled, out Errmsg);
 
                 ErrorMsg = Errmsg;
 
@@ -658,7 +658,7 @@ namespace ServiceProgramming
                 return false;
             }
 
-            NAIProfileEnabled = passStatus;
+            NAIProfileEnabled = profileEnabled;
 
             return true;
         }
@@ -712,7 +712,7 @@ namespace ServiceProgramming
                 return false;
             }
 
-            int actvProfileOut;
+            int activeProfileOut;
 
             try
             {
@@ -720,7 +720,7 @@ namespace ServiceProgramming
 
                 // The active profile is a single phone-wide setting, so no NAI_Index is passed
                 // even though the log message below includes one.
-                phoneConnect.ReadActiveNAIProfile(UnLockSPC, out actvProfileOut, out Errmsg);
+                phoneConnect.ReadActiveNAIProfile(UnLockSPC, out activeProfileOut, out Errmsg);
 
                 ErrorMsg = Errmsg;
 
@@ -739,7 +739,7 @@ namespace ServiceProgramming
                 return false;
             }
 
-            NAIActiveProfile = actvProfileOut;
+            NAIActiveProfile = activeProfileOut;
 
             return true;
         }
