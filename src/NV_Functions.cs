@@ -166,7 +166,7 @@ namespace ServiceProgramming
                     phoneConnect.EFS_SyncWithWait(efsSyncTimeout);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Exception Writing NV_ID " + NV_ID.ToString(), TraceLevel.Verbose);
                 nvWriteResult = false;
@@ -240,7 +240,7 @@ namespace ServiceProgramming
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Exception Reading NV_ID " + NV_ID.ToString(), TraceLevel.Verbose);
                 nvReadResult = false;
@@ -269,7 +269,7 @@ namespace ServiceProgramming
                 // parameter attribute.
                 phoneConnect.EFS_SyncWithWait(efsSyncTimeout);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Exception perfroming EFS Sync ", TraceLevel.Verbose);
                 efsSyncResult = false;

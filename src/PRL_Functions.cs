@@ -112,7 +112,7 @@ namespace ServiceProgramming
                     return false;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Error Reading PRL Version " + PRLPathFileName, TraceLevel.Error);
                 return false;
@@ -144,7 +144,7 @@ namespace ServiceProgramming
                 // error comes from BackupPRLFile.
                 Directory.CreateDirectory(PRLPathFileName);
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 DebugMessage.Write("Error", "Error Creating Directory" + PRLPathFileName, TraceLevel.Error);
             }
@@ -178,7 +178,7 @@ namespace ServiceProgramming
                 }
                 # endregion fail message
             }
-            catch (Exception x)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Error Creating PRL", TraceLevel.Error);
             }
@@ -207,7 +207,7 @@ namespace ServiceProgramming
                 }
 
             }
-            catch (Exception x)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Error Verifying Directory" + PRLPathFileName, TraceLevel.Error);
             }
@@ -246,7 +246,7 @@ namespace ServiceProgramming
                 }
                 # endregion fail message
             }
-            catch (Exception x)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Error Restoring PRL", TraceLevel.Error);
             }

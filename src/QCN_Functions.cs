@@ -320,7 +320,7 @@ namespace ServiceProgramming
                 System.IO.Directory.CreateDirectory(QCNPathFileName);
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Error Creating Directory" + QCNPathFileName, TraceLevel.Error);
             }
@@ -398,7 +398,7 @@ namespace ServiceProgramming
                 }
                 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Any exception here leaves success false, so the step fails while only the
                 // generic message is logged.
@@ -434,7 +434,7 @@ namespace ServiceProgramming
                 }
                 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // If the existence check throws, the error is only logged and the restore still
                 // goes ahead.
@@ -477,7 +477,7 @@ namespace ServiceProgramming
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Error Restoring QCN", TraceLevel.Error);
             }
@@ -511,7 +511,7 @@ namespace ServiceProgramming
                     return false;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Error Verifying Directory" + QCNPathFileName, TraceLevel.Error);
             }
@@ -549,7 +549,7 @@ namespace ServiceProgramming
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Error Restoring QCN", TraceLevel.Error);
             }
@@ -623,7 +623,7 @@ namespace ServiceProgramming
 
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 DebugMessage.Write("Error", "Exception Readin QCN File NV Item Count", TraceLevel.Verbose);
                 success = false;
